@@ -1,0 +1,28 @@
+/*
+ * Global settings window: binds the injected view model as DataContext and, once initialized,
+ * awaits that view model's async initialize command.
+ */
+using System.Windows;
+using CopyTrader.Desktop.ViewModels;
+using CopyTrader.Desktop.ViewModels.Settings;
+
+namespace CopyTrader.Desktop.Views.Settings;
+
+public sealed partial class GlobalSettingsDialog : Window
+{
+    public GlobalSettingsDialog(GlobalSettingsViewModel viewModel)
+    {
+        DataContext = viewModel;
+        InitializeComponent();
+    }
+
+    protected override async void OnInitialized(EventArgs e)
+    {
+        base.OnInitialized(e);
+
+        if (DataContext is not IViewModel viewModel)
+            return;
+
+        await viewModel.InitializeAsyncCommand.ExecuteAsync(null);
+    }
+}
