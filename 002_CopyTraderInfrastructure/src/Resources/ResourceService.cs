@@ -4,8 +4,8 @@
  * connection, builds a new one from the stored server address and the user id, attaches lifecycle
  * events and server-method handlers, then starts it. CheckVersionAsync, GetPositionDetailsAsync
  * and SignOutAsync only send over that connection and return an Invalid result while it is null;
- * any replies come back through the handlers. SignOutAsync and the Closed handler both clear the
- * shared _connection field.
+ * any replies come back through the handlers. The Closed handler disposes its own connection and
+ * clears the field only while it still holds that connection.
  */
 using CommunityToolkit.Mvvm.Messaging;
 using CopyTrader.Domain.Abstractions.Storage.Settings;
@@ -87,6 +87,37 @@ internal sealed class ResourceService : IResourceService
         }
     }
 
+    public async Task GetPositionChangeLogAsync(int strategyId, CancellationToken cancellationToken = default) =>
+        await InvokeQueryAsync("GetPositionChangeLog", [strategyId], cancellationToken);
+
+    public async Task GetTransactionsAsync(int strategyId, CancellationToken cancellationToken = default) =>
+        await InvokeQueryAsync("GetTransactions", [strategyId], cancellationToken);
+
+    public async Task GetSubscriptionsAsync(CancellationToken cancellationToken = default) =>
+        await InvokeQueryAsync("GetSubscriptions", [], cancellationToken);
+
+    /// <summary>
+    /// Replies come back through the handlers registered in SignInAsync; failures are logged.
+    /// </summary>
+    private async Task InvokeQueryAsync(string methodName, object?[] args, CancellationToken cancellationToken)
+    {
+        if (_connection == null)
+        {
+            _messenger.SendError("[SignalServer] Connection is not established");
+            return;
+        }
+
+        try
+        {
+            await _connection.InvokeCoreAsync(methodName, args, cancellationToken);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Failed to invoke {method}", methodName);
+            _messenger.SendError($"[SignalServer] {methodName} 失敗: {ex.Message}");
+        }
+    }
+
     public async Task<Result> SignInAsync(
         string userId,
         CancellationToken cancellationToken = default)
@@ -155,11 +186,13 @@ internal sealed class ResourceService : IResourceService
 
         // After disposal the field is null, so later calls report "Connection is not established"
         // until SignInAsync runs again.
+        var connection = _connection;
         _connection.Closed += async exception =>
         {
             _logger.LogError(exception, "SignalR connection closed");
-            await _connection.DisposeAsync();
-            _connection = null;
+            await connection.DisposeAsync();
+            if (_connection == connection)
+                _connection = null;
             _messenger.SendDisconnected();
         };
 

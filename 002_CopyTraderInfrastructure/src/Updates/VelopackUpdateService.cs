@@ -2,8 +2,8 @@
  * Wraps the Velopack update manager to check a release feed, download releases and restart into
  * them, turning every caught exception into a failed Result instead of throwing. Each method
  * builds its own UpdateManager from the stored feed address, so calls share no state.
- * DownloadReleaseAsync returns the asset that ApplyRelease later takes, giving a two-step
- * download-then-apply path, while CheckNewReleaseAsync downloads and applies in the same call.
+ * CheckNewReleaseAsync only reports what the feed offers; DownloadReleaseAsync returns the asset
+ * that ApplyRelease later takes, giving a two-step download-then-apply path.
  */
 using CopyTrader.Modules;
 
@@ -33,9 +33,6 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
                 return Result<ReleaseInfo>.With(ReleaseInfo.Empty);
             }
 
-            await updateManager.DownloadUpdatesAsync(updateInfo);
-            updateManager.ApplyUpdatesAndRestart(updateInfo);
-
             return Result<ReleaseInfo>.With(new ReleaseInfo
             {
                 HasNewVersion = true,
@@ -64,7 +61,7 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
                     Error.Invalid(message: "更新失敗! 無可用的更新"));
             }
 
-            await updateManager.DownloadUpdatesAsync(updateInfo, cancellationToken: cancellationToken);
+            await updateManager.DownloadUpdatesAsync(updateInfo, cancelToken: cancellationToken);
 
             return Result<VelopackAsset>.With(updateInfo.TargetFullRelease);
         }

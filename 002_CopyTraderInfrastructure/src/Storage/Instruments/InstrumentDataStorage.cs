@@ -15,8 +15,8 @@ namespace CopyTrader.Infrastructure.Storage.Instruments;
 public sealed class InstrumentDataStorage
 {
     /// <summary>
-    /// This relative path is resolved against the process's current working directory, not against
-    /// the executable's location.
+    /// The file ships beside the executable, so it is looked up there whatever the working
+    /// directory.
     /// </summary>
     private const string CsvFile = @"instrument-mapping.csv";
 
@@ -24,7 +24,7 @@ public sealed class InstrumentDataStorage
     {
         var instruments = new List<Instrument>();
 
-        using StreamReader reader = new(CsvFile, Encoding.UTF8);
+        using StreamReader reader = new(Path.Combine(AppContext.BaseDirectory, CsvFile), Encoding.UTF8);
         using CsvReader csv = new(reader, CultureInfo.InvariantCulture);
 
         csv.Context.RegisterClassMap<InstrumentClassMap>();

@@ -18,7 +18,7 @@ public static class FileHelper
         // FileShare.ReadWrite lets the read succeed while another process still holds the file
         // open for writing.
         using var fileStream = new FileStream(path,
-            FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
         using var streamReader = new StreamReader(fileStream, Encoding.GetEncoding(950));
 
