@@ -78,12 +78,17 @@ public abstract class FileWatcherBase<TRawData> : IFileWatcher<TRawData>
 
         if (Behaviors.HasFlag(FileWatcherBehavior.RememberLastLine))
         {
-            // An edit that keeps the final line the same goes unreported, and any other change
-            // sends every line of the file again, not only the new ones.
+            // An edit that keeps the final line the same goes unreported; otherwise only the lines
+            // after the last line seen are sent, so earlier signals are not replayed.
             if (IsSameContent(strategyName, lines))
             {
                 // no need to parse
                 return;
+            }
+
+            if (_cache.TryGetValue(strategyName, out var seen) && lines.LastIndexOf(seen) is var index and >= 0)
+            {
+                lines.RemoveRange(0, index + 1);
             }
 
             // The cache is updated before parsing, so lines that fail to parse are not retried
