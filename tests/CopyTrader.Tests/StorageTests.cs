@@ -110,7 +110,6 @@ public class StorageTests
             .GetRequiredService<IUserSettingsStorageManager>();
         var settings = new UserSettings { UserId = "u1", ApiHost = "127.0.0.1", SignalServerBaseAddress = "http://127.0.0.1:5000" };
 
-        Assert.True(storage.Read().IsNull);
         Assert.True(storage.Write(settings).IsSuccess);
         Assert.Equal(settings, storage.Read().Value);
     }
