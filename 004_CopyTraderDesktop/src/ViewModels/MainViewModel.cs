@@ -304,7 +304,7 @@ public sealed partial class MainViewModel : ViewModel
         }
 
         // An account not yet listed is created with its first balance from this message. An
-        // account already in the list gets no balance added here.
+        // account already in the list has its balance in that currency updated.
         var account = Accounts.FirstOrDefault(a => a.Id == message.AccountId);
 
         if (account is null)
@@ -319,6 +319,10 @@ public sealed partial class MainViewModel : ViewModel
             {
                 CurrentAccount = account;
             }
+        }
+        else
+        {
+            account.UpdateBalance(message.Currency, message.Balance, message.UnrealizedPnl, message.Equity);
         }
 
         // Balances mirrors only the current account; updates for other accounts change nothing
@@ -1060,9 +1064,11 @@ public sealed partial class MainViewModel : ViewModel
 
     private void HandleAbortDomainEvent(object recipient, SignalServerAbortReasonReceivedDomainEvent message)
     {
-        // An abort reason from the signal server ends the application at once; the reason text is
-        // not shown.
-        Application.Current.Shutdown();
+        // An abort reason from the signal server is shown, then the application ends on the UI
+        // thread.
+        _messageBoxService.ShowFailure(message.Reason);
+
+        Application.Current.Dispatcher.Invoke(() => Application.Current.Shutdown());
     }
 
     private async void HandleOrderSignalReceivedDomainEvent(object recipient, OrderSignalReceivedDomainEvent message)

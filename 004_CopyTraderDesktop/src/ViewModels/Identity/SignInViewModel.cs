@@ -1,7 +1,7 @@
 /*
  * Drives the sign-in window. It enables sign-in once all four text fields are non-blank. Signing
- * in calls the brokerage service, saves the entered values to user settings, hands the chosen
- * signal origin to the main view model and swaps the sign-in window for the main window.
+ * in hands the chosen signal origin to the main view model, saves the entered values to user
+ * settings, calls the brokerage service and swaps the sign-in window for the main window.
  * InitializeAsync fills the origin choices, subscribes to the brokerage connect and disconnect
  * messages that drive IsConnected, and loads saved settings over the defaults.
  */
@@ -36,7 +36,7 @@ public sealed partial class SignInViewModel : ViewModel
     private readonly IResourceService _resourceService;
     private readonly IUserSettingsStorageManager _userSettings;
     /// <summary>
-    /// SignInAsync sets this view model's SignalOrigin before it shows the main window.
+    /// SignInAsync sets this view model's SignalOrigin before it signs in to the brokerage.
     /// </summary>
     private readonly MainViewModel _mainViewModel;
 
@@ -106,18 +106,9 @@ public sealed partial class SignInViewModel : ViewModel
     [RelayCommand(CanExecute = nameof(CanSignIn))]
     private async Task SignInAsync()
     {
-        // SignalServerBaseAddress is not sent here; this method uses it just for the saved
-        // settings.
-        var result = await _brokerageService.SignInAsync(
-            UserId,
-            Password,
-            ApiHost);
-
-        if (result.IsFailure)
-        {
-            _messageBoxService
-                .ShowFailureResult(result);
-        }
+        // The settings and the signal origin are in place before the brokerage sign-in: its
+        // connected event has the main view model sign in to the signal server, which reads both.
+        _mainViewModel.SignalOrigin = SignalOriginType;
 
         var storedSettings = _userSettings.Read();
 
@@ -139,9 +130,22 @@ public sealed partial class SignInViewModel : ViewModel
 
         _userSettings.Write(currentSettings);
 
-        // Set before the main window is shown so that window sees the chosen origin. The sign-in
-        // window is then hidden, not closed.
-        _mainViewModel.SignalOrigin = SignalOriginType;
+        // SignalServerBaseAddress is not sent here; the signal server sign-in reads it from the saved
+        // settings.
+        var result = await _brokerageService.SignInAsync(
+            UserId,
+            Password,
+            ApiHost);
+
+        if (result.IsFailure)
+        {
+            _messageBoxService
+                .ShowFailureResult(result);
+
+            return;
+        }
+
+        // The sign-in window is hidden, not closed.
         _windowService.ShowWindow<MainWindow>();
         _windowService.HideWindow<SignInDialog>();
     }
