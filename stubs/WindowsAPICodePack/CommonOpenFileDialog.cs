@@ -10,7 +10,6 @@ namespace WindowsAPICodePack.Dialogs;
 
 public enum CommonFileDialogResult
 {
-    None,
     Ok,
     Cancel,
 }

@@ -130,8 +130,8 @@ public sealed partial class SignInViewModel : ViewModel
 
         _userSettings.Write(currentSettings);
 
-        // SignalServerBaseAddress is not sent here; the signal server sign-in reads it from the saved
-        // settings.
+        // SignalServerBaseAddress is not sent here; the signal server sign-in reads it from the
+        // saved settings.
         var result = await _brokerageService.SignInAsync(
             UserId,
             Password,
