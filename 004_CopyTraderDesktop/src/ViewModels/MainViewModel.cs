@@ -75,7 +75,8 @@ public sealed partial class MainViewModel : ViewModel
 
     /// <summary>
     /// Station-wide daily counter of orders and lots. StartAll and strategy activation refuse to
-    /// proceed while it is not valid, and each successful server-signal order raises it.
+    /// proceed while it is not valid, and each successful server-signal or strategy-file order
+    /// raises it.
     /// </summary>
     [ObservableProperty]
     private RateLimit _rateLimit = RateLimit.GlobalDefault();
@@ -669,7 +670,7 @@ public sealed partial class MainViewModel : ViewModel
 
     private bool CheckStrategyRateLimit(Strategy strategy)
     {
-        // Checked before submitting. Counters rise only after a successful server-signal order, in
+        // Checked before submitting. Counters rise only after a successful order, in
         // AfterPlaceOrderCommand.
         if (strategy.RateLimit.IsExceeded())
         {
@@ -873,7 +874,7 @@ public sealed partial class MainViewModel : ViewModel
         int quantity = Math.Abs(quantityChanged) * strategy.Config.Leverage;
 
         // Sent to the current account as a market IOC order with price 0. Failures are logged and
-        // nothing else follows.
+        // nothing else follows; a success counts the lots sent.
         var result = await _brokerageService.SubmitOrderAsync(CurrentAccount!, symbol, tradeType, OrderType.Market, TimeInForce.IOC, quantity, price: 0);
 
         if (result.IsFailure)
@@ -882,6 +883,8 @@ public sealed partial class MainViewModel : ViewModel
 
             return;
         }
+
+        AfterPlaceOrderCommand(strategy, CurrentAccount!.Id, tradeType, symbol, quantity);
     }
 
     /// <summary>
@@ -1090,7 +1093,8 @@ public sealed partial class MainViewModel : ViewModel
 
         // Example: a signal for 2 lots with leverage 3 submits a market IOC order for 6 lots to
         // CurrentAccount.
-        var result = await _brokerageService.SubmitOrderAsync(CurrentAccount!, message.Symbol, message.TradeType, OrderType.Market, TimeInForce.IOC, message.Quantity * strategy.Config.Leverage, price: 0);
+        var quantity = message.Quantity * strategy.Config.Leverage;
+        var result = await _brokerageService.SubmitOrderAsync(CurrentAccount!, message.Symbol, message.TradeType, OrderType.Market, TimeInForce.IOC, quantity, price: 0);
 
         if (result.IsFailure)
         {
@@ -1099,8 +1103,8 @@ public sealed partial class MainViewModel : ViewModel
             return;
         }
 
-        // Counters are updated only after a successful submit.
-        AfterPlaceOrderCommand(message.StrategyId, CurrentAccount!.Id, message.TradeType, message.Symbol, message.Quantity);
+        // Counters are updated only after a successful submit, with the lots that were sent.
+        AfterPlaceOrderCommand(message.StrategyId, CurrentAccount!.Id, message.TradeType, message.Symbol, quantity);
     }
 
     private void AfterPlaceOrderCommand(int strategyId, string accountId, TradeType tradeType, string symbol, int quantity)

@@ -151,16 +151,14 @@ public sealed partial class SignInViewModel : ViewModel
     }
 
     [RelayCommand]
-    public Task SignOutAsync()
+    public async Task SignOutAsync()
     {
-        var result = _brokerageService.SignOutAsync();
+        var result = await _brokerageService.SignOutAsync();
 
-        if (result.IsFaulted)
+        if (result.IsFailure)
         {
-            _messenger.SendError(result.Exception.Message);
+            _messenger.SendError(result.Error.Message);
         }
-
-        return Task.CompletedTask;
     }
 
     protected override Task InitializeAsync()

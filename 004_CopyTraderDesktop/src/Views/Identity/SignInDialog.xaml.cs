@@ -3,6 +3,7 @@
  * closing hides the window when connected, else shuts the application down.
  */
 using System;
+using System.ComponentModel;
 using System.Windows;
 
 using CopyTrader.Desktop.ViewModels;
@@ -24,15 +25,17 @@ public sealed partial class SignInDialog : Window
         Title = viewModel.WindowTitle;
     }
 
-    protected override void OnClosed(EventArgs e)
+    protected override void OnClosing(CancelEventArgs e)
     {
         if (DataContext is not SignInViewModel viewModel)
         {
             return;
         }
 
+        // Hidden while closing can still be cancelled, so the singleton window can be shown again.
         if (viewModel.IsConnected)
         {
+            e.Cancel = true;
             Visibility = Visibility.Hidden;
 
             return;
