@@ -1,10 +1,14 @@
 /*
  * Stand-in for the broker's order API client: a simulated futures broker held in memory. It signs
  * a user in (refusing a blank user or password), holds one account with a cash balance, fills
- * orders at once (market orders at the last price it keeps for the symbol, limit orders at their
- * price), moves the account's position on each fill and raises events for connect, disconnect,
- * fill and position change. The API host is only recorded; nothing is sent over a network.
+ * orders at once (market orders at the symbol's last fill price, else at its product's starting
+ * price from starting-prices.json beside the program; limit orders at their price), moves the
+ * account's position on each fill and raises events for connect, disconnect, fill and position
+ * change. A symbol that went flat stays in the positions at 0. The API host is only recorded;
+ * nothing is sent over a network.
  */
+using System.Text.Json;
+
 namespace FuturesAI.SinoPac.Sor;
 
 public sealed record SorResult(bool IsSuccess, string Message);
@@ -23,6 +27,7 @@ public sealed class SorClient
 
     private readonly object _lock = new();
     private readonly Dictionary<string, decimal> _lastPrices = [];
+    private readonly Dictionary<string, decimal> _startingPrices;
     private readonly Dictionary<string, (int Quantity, decimal AveragePrice)> _positions = [];
     private decimal _cash = InitialBalance;
     private int _orderCount;
@@ -31,6 +36,11 @@ public sealed class SorClient
     {
         ApplicationName = applicationName;
         IsProduction = isProduction;
+
+        var pricesFile = Path.Combine(AppContext.BaseDirectory, "starting-prices.json");
+        _startingPrices = File.Exists(pricesFile)
+            ? JsonSerializer.Deserialize<Dictionary<string, decimal>>(File.ReadAllText(pricesFile)) ?? []
+            : [];
     }
 
     public string ApplicationName { get; }
@@ -101,7 +111,6 @@ public sealed class SorClient
         lock (_lock)
         {
             return _positions
-                .Where(pair => pair.Value.Quantity != 0)
                 .Select(pair => new SorPosition(accountId, pair.Key, pair.Value.Quantity, pair.Value.AveragePrice, UnrealizedPnl(pair.Key, pair.Value)))
                 .ToList();
         }
@@ -124,7 +133,10 @@ public sealed class SorClient
             if (quantity <= 0)
                 return new SorResult(false, "委託數量須大於0");
 
-            if (price <= 0 && !_lastPrices.TryGetValue(symbol, out price))
+            // The product code is the symbol without its month letter and year digit: TXFA7 is TXF.
+            if (price <= 0
+                && !_lastPrices.TryGetValue(symbol, out price)
+                && !_startingPrices.TryGetValue(symbol.Length > 2 ? symbol[..^2] : symbol, out price))
                 return new SorResult(false, $"商品 {symbol} 無成交價, 無法以市價成交");
 
             _lastPrices[symbol] = price;

@@ -43,7 +43,7 @@ public class BrokerageTests
     }
 
     [Fact]
-    public async Task Buy_then_sell_moves_the_position_and_sends_the_events()
+    public async Task Market_orders_fill_from_a_fresh_start_and_positions_report_both_sides()
     {
         var (service, messenger) = Build();
         var positions = new List<BrokeragePositionUpdatedDomainEvent>();
@@ -57,10 +57,17 @@ public class BrokerageTests
         Assert.Equal(1_000_000m, Assert.Single(account.Balances).Amount);
         Assert.Equal("user", Assert.Single(connected).UserId);
 
-        Assert.True((await service.SubmitOrderAsync(account, "TXF", TradeType.Buy, OrderType.Limit, TimeInForce.IOC, 2, 100)).IsSuccess);
-        Assert.True((await service.SubmitOrderAsync(account, "TXF", TradeType.Sell, OrderType.Market, TimeInForce.IOC, 1)).IsSuccess);
+        // Open long 1, reverse to short 2, then close.
+        foreach (var (tradeType, quantity) in new[] { (TradeType.Buy, 1), (TradeType.Sell, 3), (TradeType.Buy, 2) })
+        {
+            Assert.True((await service.SubmitOrderAsync(account, "MXF", tradeType, OrderType.Market, TimeInForce.IOC, quantity)).IsSuccess);
+        }
 
-        Assert.Equal([2m, 1m], positions.Select(p => p.Quantity));
-        Assert.Equal("TXF", positions[^1].Symbol);
+        await service.GetAccountPositionsAsync(account);
+
+        Assert.Equal(
+            ["Long 1", "Short 0", "Long 0", "Short 2", "Long 0", "Short 0", "Long 0", "Short 0"],
+            positions.Select(p => $"{p.Side.Name} {p.Quantity}"));
+        Assert.All(positions, p => Assert.Equal("MXF", p.Symbol));
     }
 }

@@ -43,7 +43,7 @@ internal sealed class SinoPacBrokerageService : IBrokerageService
         _client.Connected += (_, _) => _messenger.SendConnected(UserId);
         _client.Disconnected += (_, _) => _messenger.SendDisconnected();
         _client.OrderFilled += (_, fill) => _messenger.SendOrderExecuted(fill.OrderId);
-        _client.PositionChanged += (_, position) => _messenger.SendPositionUpdate(ToDomainEvent(position));
+        _client.PositionChanged += (_, position) => SendPositionUpdates(position);
     }
 
     public string UserId { get; private set; } = string.Empty;
@@ -166,19 +166,31 @@ internal sealed class SinoPacBrokerageService : IBrokerageService
     {
         foreach (var position in _client.GetPositions(account.Id))
         {
-            _messenger.SendPositionUpdate(ToDomainEvent(position));
+            SendPositionUpdates(position);
         }
 
         return Task.CompletedTask;
     }
 
-    private BrokeragePositionUpdatedDomainEvent ToDomainEvent(SorPosition position) => new()
+    /// <summary>
+    /// The broker holds one net position per symbol. It goes out as both sides, the held side with
+    /// its size and the other with 0 (both 0 when flat), so a closed or reversed side is cleared.
+    /// </summary>
+    private void SendPositionUpdates(SorPosition position)
     {
-        AccountId = position.AccountId,
-        Side = position.Quantity < 0 ? PositionSide.Short : PositionSide.Long,
-        Symbol = _mapper.FromBrokerageSymbol(position.Symbol),
-        AveragePrice = position.AveragePrice,
-        Quantity = Math.Abs(position.Quantity),
-        UnrealizedPnl = position.UnrealizedPnl,
-    };
+        foreach (var side in new[] { PositionSide.Long, PositionSide.Short })
+        {
+            var isHeld = position.Quantity != 0 && position.Quantity > 0 == (side == PositionSide.Long);
+
+            _messenger.SendPositionUpdate(new BrokeragePositionUpdatedDomainEvent
+            {
+                AccountId = position.AccountId,
+                Side = side,
+                Symbol = _mapper.FromBrokerageSymbol(position.Symbol),
+                AveragePrice = isHeld ? position.AveragePrice : 0m,
+                Quantity = isHeld ? Math.Abs(position.Quantity) : 0,
+                UnrealizedPnl = isHeld ? position.UnrealizedPnl : 0m,
+            });
+        }
+    }
 }
