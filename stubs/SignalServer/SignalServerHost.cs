@@ -32,6 +32,11 @@ public static class SignalServerHost
             await hub.Clients.Group(userId).SendAsync("OrderSignalReceived", signal);
             return Results.Accepted();
         });
+        app.MapPost("/users/{userId}/transactions/{strategyId:int}", async (string userId, int strategyId, JsonArray transactions, IHubContext<SignalHub> hub) =>
+        {
+            await hub.Clients.Group(userId).SendAsync("TransactionsReceived", strategyId, transactions);
+            return Results.Accepted();
+        });
         app.MapPost("/users/{userId}/abort", async (string userId, AbortRequest request, IHubContext<SignalHub> hub) =>
         {
             await hub.Clients.Group(userId).SendAsync("AbortReasonReceived", request.Reason);

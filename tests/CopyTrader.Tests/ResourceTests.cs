@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Messaging;
 
 using CopyTrader.Domain;
 using CopyTrader.Domain.Abstractions.Storage.Settings;
+using CopyTrader.Domain.Events;
 using CopyTrader.Domain.Events.SignalServer;
 using CopyTrader.Infrastructure.Resources;
 
@@ -47,6 +48,7 @@ public sealed class ResourceTests : IAsyncLifetime
         Record<TransactionReceivedDomainEvent>();
         Record<OrderSignalReceivedDomainEvent>();
         Record<SignalServerAbortReasonReceivedDomainEvent>();
+        Record<SystemLogDomainEvent>();
 
         return new ServiceCollection()
             .AddLogging()
@@ -60,13 +62,13 @@ public sealed class ResourceTests : IAsyncLifetime
     private void Record<T>() where T : class =>
         _messenger.Register<T>(this, (_, message) => { lock (_events) _events.Add(message); });
 
-    private async Task<T> Next<T>()
+    private async Task<T> Next<T>(Func<T, bool>? match = null)
     {
         for (var i = 0; i < 100; i++)
         {
             lock (_events)
             {
-                if (_events.OfType<T>().FirstOrDefault() is { } found)
+                if (_events.OfType<T>().FirstOrDefault(e => match?.Invoke(e) ?? true) is { } found)
                 {
                     return found;
                 }
@@ -107,17 +109,19 @@ public sealed class ResourceTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Position_details_and_transactions_come_back_as_events()
+    public async Task Position_details_transactions_and_change_log_come_back()
     {
         var resources = await SignedIn();
 
         Assert.True((await resources.GetPositionDetailsAsync(1)).IsSuccess);
         await resources.GetTransactionsAsync(1);
+        await resources.GetPositionChangeLogAsync(1);
 
         var details = await Next<PositionDetailReceivedDomainEvent>();
         Assert.Equal(1, Assert.Single(details.Positions).Quantity);
         var transaction = await Next<TransactionReceivedDomainEvent>();
         Assert.Equal((1, "TXF", 23000m), (transaction.StrategyId, transaction.Transaction.Symbol, transaction.Transaction.Price));
+        await Next<SystemLogDomainEvent>(log => log.Message.Contains("策略: 1, 商品: TXF, 部位: 0 → 1"));
     }
 
     [Fact]

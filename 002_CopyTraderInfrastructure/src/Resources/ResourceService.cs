@@ -250,6 +250,9 @@ internal sealed class ResourceService : IResourceService
 
         _connection.On<int, IEnumerable<PositionDetailMessage>>("PositionDetailsReceived", HandlePositionDetailsReceived);
         _connection.On<int, IEnumerable<TransactionMessage>>("TransactionsReceived", HandleTransactionsReceived);
+        _connection.On<int, IEnumerable<PositionChangeLogMessage>>(
+            "PositionChangeLogReceived",
+            (_, logs) => _messenger.SendPositionChangeLog(logs));
 
         return await StartConnectionAsync(cancellationToken);
     }

@@ -3,7 +3,8 @@
  * first log an informational line through SendInformation. Every helper returns the same messenger
  * so calls can be chained. SendVersionReceived logs every version sync but raises the
  * invalid-version event only when the check fails. SendOrderSignal converts the wire-format order
- * message into an OrderSignalReceivedDomainEvent, then logs it and sends it.
+ * message into an OrderSignalReceivedDomainEvent, then logs it and sends it. SendPositionChangeLog
+ * logs one line per change log entry and raises no event.
  */
 using CommunityToolkit.Mvvm.Messaging;
 
@@ -120,6 +121,19 @@ internal static class ResourceServiceMessagingExtensions
         messenger
             .SendInformation($"{MessagePrefix} 接收到策略訊號: {@event}")
             .Send(@event);
+
+        return messenger;
+    }
+
+    internal static IMessenger SendPositionChangeLog(
+        this IMessenger messenger,
+        IEnumerable<PositionChangeLogMessage> logs)
+    {
+        foreach (var log in logs)
+        {
+            messenger.SendInformation(
+                $"{MessagePrefix} 接收策略部位變動紀錄. 策略: {log.StrategyId}, 商品: {log.Symbol}, 部位: {log.PreviousPosition} → {log.CurrentPosition}, 價格: {log.Price}, 時間: {log.DateTime:yyyy/MM/dd HH:mm:ss}");
+        }
 
         return messenger;
     }
