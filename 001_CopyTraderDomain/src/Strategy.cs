@@ -116,7 +116,7 @@ public sealed partial class Strategy : ObservableObject
             positions,
             StrategyConfig.Default(),
             RateLimit.Default(),
-            DateTime.MaxValue);
+            DateTimeOffset.MaxValue);
     }
 
     public void Start()
@@ -163,8 +163,9 @@ public sealed partial class Strategy : ObservableObject
             return;
         }
 
-        // Example: leverage 3 and a first position of quantity 2 give an OrderQuantity of 6.
-        OrderQuantity = leverage * position.Quantity;
+        // Example: leverage 3 and a first position of quantity 2 give an OrderQuantity of 6; the
+        // stored leverage is used, so a value below 1 counts as 1.
+        OrderQuantity = Config.Leverage * position.Quantity;
     }
 
     public void ModifySenensitivity(int sensitivity)

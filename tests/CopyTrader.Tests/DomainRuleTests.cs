@@ -47,13 +47,29 @@ public class DomainRuleTests
     [Fact]
     public void Strategy_from_raw_data_reads_date_time_and_position()
     {
-        var strategy = Strategy.FromRawData(new MultiChartsSignalRawData
+        // A local zone behind UTC must not stop a strategy from being built.
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        TimeZoneInfo.ClearCachedData();
+        Strategy strategy;
+        try
         {
-            Symbol = "TXF1", StrategyName = "Alpha", SignalDate = "1241224", SignalTime = "930",
-            EntryPrice = "23000", CurrentPosition = "2", CurrentPnl = "10",
-        });
+            strategy = Strategy.FromRawData(new MultiChartsSignalRawData
+            {
+                Symbol = "TXF1", StrategyName = "Alpha", SignalDate = "1241224", SignalTime = "930",
+                EntryPrice = "23000", CurrentPosition = "2", CurrentPnl = "10",
+            });
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
 
         Assert.Equal(new DateTime(2024, 12, 24, 9, 30, 0), strategy.SignalTime);
         Assert.Equal(2, Assert.Single(strategy.Positions).Quantity);
+
+        strategy.ModifyLeverage(0);
+        Assert.Equal((1, 2), (strategy.Config.Leverage, strategy.OrderQuantity));
     }
 }

@@ -1,5 +1,5 @@
 /*
- * Base event for MediatR notifications; OccurredTime reads the clock again on every access.
+ * Base event for MediatR notifications; OccurredTime is the clock time when the event was created.
  */
 using MediatR;
 
@@ -9,5 +9,5 @@ namespace CopyTrader.Domain.Events;
 
 public abstract record DomainEvent : IDomainEvent, INotification
 {
-    public DateTimeOffset OccurredTime => DateTimeOffset.UtcNow;
+    public DateTimeOffset OccurredTime { get; } = DateTimeOffset.UtcNow;
 }
