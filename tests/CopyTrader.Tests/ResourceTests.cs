@@ -39,6 +39,7 @@ public sealed class ResourceTests : IAsyncLifetime
 
     private IResourceService Resources(string address)
     {
+        _messenger.UnregisterAll(this);
         Record<SignalServerConnectedDomainEvent>();
         Record<SignalServerDisconnectedDomainEvent>();
         Record<SignalServerHeartbeatDomainEvent>();
@@ -125,11 +126,17 @@ public sealed class ResourceTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Pushed_order_signal_and_abort_reason_reach_the_messenger()
+    public async Task Pushed_order_signal_transactions_and_abort_reason_reach_the_messenger()
     {
         await SignedIn();
         using var http = new HttpClient { BaseAddress = new Uri(_server.Urls.First()) };
 
+        await http.PostAsJsonAsync($"/users/{UserId}/transactions/1", Array.Empty<object>());
+        await http.PostAsJsonAsync($"/users/{UserId}/transactions/1", new[] { 7, 8 }.Select(id => new
+        {
+            id, strategyId = 1, internalOrderId = 100, symbol = "TXF", price = 23000, commission = 60,
+            tax = 46, datetime = "2024-12-20T09:30:00", qty = 1, bs = "B", positionType = "Open",
+        }));
         await http.PostAsJsonAsync($"/users/{UserId}/signals",
             new { strategyId = 1, symbol = "TXF", qty = 2, bs = "S", price = 23100, datetime = "2024-12-20T10:00:00" });
         await http.PostAsJsonAsync($"/users/{UserId}/abort", new { reason = "duplicate sign-in" });
@@ -137,6 +144,10 @@ public sealed class ResourceTests : IAsyncLifetime
         var signal = await Next<OrderSignalReceivedDomainEvent>();
         Assert.Equal((1, TradeType.Sell, "TXF", 2), (signal.StrategyId, signal.TradeType, signal.Symbol, signal.Quantity));
         Assert.Equal("duplicate sign-in", (await Next<SignalServerAbortReasonReceivedDomainEvent>()).Reason);
+        lock (_events)
+        {
+            Assert.Equal([7L, 8L], _events.OfType<TransactionReceivedDomainEvent>().Select(t => t.Transaction.Id));
+        }
     }
 
     [Fact]
@@ -156,5 +167,6 @@ public sealed class ResourceTests : IAsyncLifetime
         var resources = Resources("http://127.0.0.1:1");
 
         Assert.True((await resources.SignInAsync(UserId)).IsFailure);
+        Assert.True((await Resources("not a url").SignInAsync(UserId)).IsFailure);
     }
 }

@@ -5,6 +5,8 @@ using CopyTrader.Domain.Abstractions.Storage.Settings;
 using CopyTrader.Infrastructure.Storage.Instruments;
 using CopyTrader.Infrastructure.Storage.Settings;
 using CopyTrader.Infrastructure.Storage.Strategies;
+using CopyTrader.Infrastructure.Storage.Strategies.Abstractions;
+using CopyTrader.Infrastructure.Storage.Strategies.Enums;
 using CopyTrader.Infrastructure.Updates;
 using CopyTrader.Modules;
 
@@ -72,6 +74,14 @@ public class StorageTests
 
             Assert.Equal(["0", "2"], signals.Select(s => s.CurrentPosition));
             Assert.Equal(Line("Alpha", 2) + ",extra", errors[0].Line);
+
+            // A file held exclusively by its writer is reported, and polling goes on after it.
+            using (new FileStream(file, System.IO.FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                await WaitFor(() => errors.Any(e => e.Exception is IOException));
+            }
+            File.AppendAllText(file, Line("Alpha", 3) + "\n");
+            await WaitFor(() => signals.Count == 3);
             Assert.True(storage.StopMonitoring().IsSuccess);
         }
         finally
@@ -81,6 +91,33 @@ public class StorageTests
         }
 
         Assert.True(storage.StartMonitoring("relative", (_, _) => { }, (_, _) => { }).IsFailure);
+    }
+
+    [Fact]
+    public async Task Each_behaviour_applies_alone_and_a_header_only_file_waits_for_its_lines()
+    {
+        var folder = $@"C:\ct-{Guid.NewGuid():N}";
+        var reversed = new List<MultiChartsSignalRawData>();
+        var skipped = new List<MultiChartsSignalRawData>();
+        File.WriteAllLines(Path.Combine(Directory.CreateDirectory(folder + "r").FullName, "Alpha.txt"), [Line("Alpha", 0), Line("Alpha", 2)]);
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(folder + "h").FullName, "Alpha.txt"), "Symbol,Name\n");
+        using var reverse = Watch(folder + "r", FileWatcherBehavior.ReverseLine, reversed);
+        using var header = Watch(folder + "h", FileWatcherBehavior.IgnoreFirstLine | FileWatcherBehavior.RememberLastLine, skipped);
+
+        await WaitFor(() => reversed.Count >= 2);
+        Assert.Equal(["2", "0"], reversed.Take(2).Select(s => s.CurrentPosition));
+        File.AppendAllText(Path.Combine(folder + "h", "Alpha.txt"), Line("Alpha", 1) + "\n");
+        await WaitFor(() => skipped.Count == 1);
+        Assert.Equal("1", skipped[0].CurrentPosition);
+    }
+
+    private static IFileWatcher<MultiChartsSignalRawData> Watch(string folder, FileWatcherBehavior behaviors, List<MultiChartsSignalRawData> signals)
+    {
+        var watcher = new FileWatcherBuilder<MultiChartsSignalRawData>().WatchingTo(folder).WithFilter("*.txt")
+            .HasBehaviors(behaviors).ParseAs(builder => builder.WithMapper(new SignalRawDataMapper()))
+            .BasedOn(FileWatcherTriggerMode.Time).NotifyTo((_, e) => { lock (signals) signals.AddRange(e.RawData); }).Build();
+        watcher.Start();
+        return watcher;
     }
 
     private static async Task WaitFor(Func<bool> condition)

@@ -153,6 +153,12 @@ internal sealed class ResourceService : IResourceService
 
         _logger.LogInformation("Building connection to SignalR server, Url: {url}", serverUrl);
 
+        if (!Uri.TryCreate(serverUrl, UriKind.Absolute, out _))
+        {
+            _logger.LogError("Failed to connect to SignalR server. Invalid server url");
+            return Result.Failure(Error.Invalid("Invalid server url"));
+        }
+
         if (_connection == null)
         {
             // Reconnection uses RetryPolicy, which never returns null, so the client keeps
@@ -285,8 +291,8 @@ internal sealed class ResourceService : IResourceService
 
         try
         {
-            // A malformed server address surfaces as UriFormatException and becomes Invalid; any
-            // other failure becomes Unexpected. The connected message is sent only after a
+            // A malformed server address is refused as Invalid before the connection is built; a
+            // UriFormatException here becomes Invalid too, and any other failure Unexpected. The connected message is sent only after a
             // successful start.
             await _connection.StartAsync(cancellationToken);
             _logger.LogInformation("Connection to SignalR server established");
@@ -307,13 +313,15 @@ internal sealed class ResourceService : IResourceService
 
     private void HandleTransactionsReceived(int strategyId, IEnumerable<TransactionMessage> transactions)
     {
-        // Only the first transaction in the batch is forwarded; an empty batch yields the
-        // placeholder from MapToDomainTransaction.
-        this._messenger.Send(new TransactionReceivedDomainEvent
+        // Each transaction in the batch is forwarded as its own event; an empty batch sends none.
+        foreach (var transaction in transactions)
         {
-            StrategyId = strategyId,
-            Transaction = MapToDomainTransaction(transactions.FirstOrDefault()),
-        });
+            this._messenger.Send(new TransactionReceivedDomainEvent
+            {
+                StrategyId = strategyId,
+                Transaction = MapToDomainTransaction(transaction),
+            });
+        }
     }
 
     private void HandlePositionDetailsReceived(int strategyId, IEnumerable<PositionDetailMessage> positions)

@@ -59,6 +59,7 @@ public sealed class EventBasedFileWatcher<TRawData> :
     {
         Stop();
         _fileSystemWatcher.Changed -= OnFileChanged;
+        _fileSystemWatcher.Dispose();
         // With the parser cleared, a parse that still runs after disposal reports a missing-parser
         // exception instead of parsing.
         _parser = null;

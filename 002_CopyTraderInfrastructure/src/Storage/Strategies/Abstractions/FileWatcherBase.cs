@@ -58,7 +58,19 @@ public abstract class FileWatcherBase<TRawData> : IFileWatcher<TRawData>
 
         var strategyName = FileHelper.GetStrategyNameByFile(path);
 
-        var lines = FileHelper.ReadLines(path);
+        List<string> lines;
+        try
+        {
+            lines = FileHelper.ReadLines(path);
+        }
+        catch (IOException ex)
+        {
+            // A file deleted or held exclusively by its writer is reported and read again on a
+            // later change or scan.
+            RaiseExceptionEvent(this, ex, path, string.Empty);
+            return;
+        }
+
         if (!lines.Any())
         {
             return;
@@ -78,9 +90,10 @@ public abstract class FileWatcherBase<TRawData> : IFileWatcher<TRawData>
 
         if (Behaviors.HasFlag(FileWatcherBehavior.RememberLastLine))
         {
-            // An edit that keeps the final line the same goes unreported; otherwise only the lines
-            // after the last line seen are sent, so earlier signals are not replayed.
-            if (IsSameContent(strategyName, lines))
+            // An edit that keeps the final line the same goes unreported, as does a file left with
+            // no lines; otherwise only the lines after the last line seen are sent, so earlier
+            // signals are not replayed.
+            if (lines.Count == 0 || IsSameContent(strategyName, lines))
             {
                 // no need to parse
                 return;
