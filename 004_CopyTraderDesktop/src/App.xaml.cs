@@ -39,6 +39,8 @@ public sealed partial class App : Application
     public static IServiceProvider Services { get; private set; } =
         new ServiceCollection().BuildServiceProvider();
 
+    private bool _isUpdateDeclined;
+
     [STAThread]
     private static void Main(string[] args)
     {
@@ -67,6 +69,11 @@ public sealed partial class App : Application
         base.OnStartup(e);
 
         await CheckAndUpdateAsync();
+
+        if (_isUpdateDeclined)
+        {
+            return;
+        }
 
         Services.GetRequiredService<AgreementDialog>().Show();
     }
@@ -197,6 +204,7 @@ public sealed partial class App : Application
         {
             logger.LogInformation("User cancelled update.");
 
+            _isUpdateDeclined = true;
             Shutdown();
 
             return;
@@ -218,7 +226,13 @@ public sealed partial class App : Application
             $"新版本 {release.UpdateInfo.TargetFullRelease.Version} 已安裝完成!\n" + "請點擊\"確定\"重新啟動系統."
         );
 
-        updateService.ApplyRelease(release.UpdateInfo);
+        var applyResult = updateService.ApplyRelease(downloadResult.Value);
+        if (applyResult.IsFailure)
+        {
+            logger.LogError(applyResult.Error.Message);
+
+            MessageBox.Show(applyResult.Error.Message);
+        }
     }
 
     internal static bool _MessageBox(string message) =>

@@ -914,16 +914,17 @@ public sealed partial class MainViewModel : ViewModel
     private void Log(LogModel model)
     {
         // Example: at 1,999 entries, 500 removals are queued and then one add, which leaves 1,500.
+        // The entries to remove are read on the UI thread, which alone changes Logs.
         if (Logs.Count + 1 >= MaxLogs)
         {
-            foreach (var log in Logs.Take(RemoveLogsCount))
+            foreach (var log in Application.Current.Dispatcher.Invoke(() => Logs.Take(RemoveLogsCount).ToList()))
             {
                 Application.Current.Dispatcher.BeginInvoke(() => Logs.Remove(log));
             }
         }
 
         // BeginInvoke queues the add on the UI dispatcher behind any removals queued above, so
-        // callers on any thread return without waiting.
+        // callers on any thread return without waiting for it.
         Application.Current.Dispatcher.BeginInvoke(() => Logs.Add(model));
 
         // Set on every log so the view can scroll to the newest entry.
