@@ -292,8 +292,8 @@ internal sealed class ResourceService : IResourceService
         try
         {
             // A malformed server address is refused as Invalid before the connection is built; a
-            // UriFormatException here becomes Invalid too, and any other failure Unexpected. The connected message is sent only after a
-            // successful start.
+            // UriFormatException here becomes Invalid too, and any other failure Unexpected. The
+            // connected message is sent only after a successful start.
             await _connection.StartAsync(cancellationToken);
             _logger.LogInformation("Connection to SignalR server established");
             _messenger.SendConnected();
