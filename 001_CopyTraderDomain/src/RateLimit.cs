@@ -73,7 +73,7 @@ namespace CopyTrader.Domain
         {
             if ((value + increment) <= limit)
             {
-                return value += increment;
+                return value + increment;
             }
             return limit;
         }

@@ -59,7 +59,7 @@ public sealed partial class Strategy : ObservableObject
 
     /// <summary>
     /// A strategy from Create or FromRawData starts with leverage and sensitivity 0, so this stays
-    /// false until ModifyLeverage and ModifySenensitivity run, which clamp both to at least 1.
+    /// false until ModifyLeverage and ModifySensitivity run, which clamp both to at least 1.
     /// </summary>
     public bool IsParameterValid => Config.Leverage > 0 && Config.Sensitivity > 0 && RateLimit.IsValid();
 
@@ -168,7 +168,7 @@ public sealed partial class Strategy : ObservableObject
         OrderQuantity = Config.Leverage * position.Quantity;
     }
 
-    public void ModifySenensitivity(int sensitivity)
+    public void ModifySensitivity(int sensitivity)
     {
         // Values below 1 are stored as 1, as for leverage.
         Config.Sensitivity = sensitivity < 1 ? 1 : sensitivity;

@@ -101,7 +101,7 @@ public sealed partial class StrategySettingsViewModel(
         // Nothing reaches the strategy until all four checks pass, so a rejected value leaves it
         // unchanged.
         _strategy.ModifyLeverage(Leverage);
-        _strategy.ModifySenensitivity(Sensitivity);
+        _strategy.ModifySensitivity(Sensitivity);
         _strategy.SetTradingSymbol(TradingSymbol);
         _strategy.RateLimit.Limit = Limit;
         _strategy.RateLimit.LotsLimit = LotsLimit;
