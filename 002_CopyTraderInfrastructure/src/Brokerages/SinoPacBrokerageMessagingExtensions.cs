@@ -13,10 +13,6 @@ namespace CopyTrader.Infrastructure.Brokerages;
 
 internal static class SinoPacBrokerageMessagingExtensions
 {
-    /// <summary>
-    /// Used only by the three update methods; the connection and order methods write the same
-    /// prefix inline.
-    /// </summary>
     private const string MessagePrefix = "[SOR API]";
 
     /// <summary>
@@ -25,7 +21,7 @@ internal static class SinoPacBrokerageMessagingExtensions
     internal static IMessenger SendConnected(this IMessenger messenger, string userId)
     {
         messenger
-            .SendInformation("[SOR API] 已連線")
+            .SendInformation($"{MessagePrefix} 已連線")
             .Send(new BrokerageConnectedDomainEvent { UserId = userId });
 
         return messenger;
@@ -34,7 +30,7 @@ internal static class SinoPacBrokerageMessagingExtensions
     internal static IMessenger SendDisconnected(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SOR API] 已斷線")
+            .SendInformation($"{MessagePrefix} 已斷線")
             .Send(new BrokerageDisconnectedDomainEvent());
 
         return messenger;
@@ -43,7 +39,7 @@ internal static class SinoPacBrokerageMessagingExtensions
     internal static IMessenger SendReconnecting(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SOR API] 重新連線中")
+            .SendInformation($"{MessagePrefix} 重新連線中")
             .Send(new BrokerageReconnectingDomainEvent());
 
         return messenger;
@@ -52,7 +48,7 @@ internal static class SinoPacBrokerageMessagingExtensions
     internal static IMessenger SendConnecting(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SOR API] 連線中")
+            .SendInformation($"{MessagePrefix} 連線中")
             .Send(new BrokerageConnectingDomainEvent());
 
         return messenger;
@@ -61,7 +57,7 @@ internal static class SinoPacBrokerageMessagingExtensions
     internal static IMessenger SendDisconnecting(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SOR API] 斷線中")
+            .SendInformation($"{MessagePrefix} 斷線中")
             .Send(new BrokerageDisconnectingDomainEvent());
 
         return messenger;
@@ -72,7 +68,7 @@ internal static class SinoPacBrokerageMessagingExtensions
         // Plain concatenation, so id "A1" ends the text with ": A1", and a null id leaves nothing
         // after the colon.
         messenger
-            .SendInformation("[SOR API] 委託已成交 委託編號: " + orderId)
+            .SendInformation($"{MessagePrefix} 委託已成交 委託編號: " + orderId)
             .Send(new BrokerageOrderExecutedDomainEvent { OrderId = orderId });
 
         return messenger;

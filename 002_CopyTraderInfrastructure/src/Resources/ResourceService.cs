@@ -29,16 +29,16 @@ internal sealed class ResourceService : IResourceService
     /// Null until SignInAsync builds it, and null again after sign-out or close; every public
     /// method checks it before use.
     /// </summary>
-    private HubConnection? _connection = default!;
+    private HubConnection? _connection;
 
     public ResourceService(
-        ILogger<ResourceService> _logger,
-        IUserSettingsStorageManager _userSettingsStorageManager,
-        IMessenger _messenger)
+        ILogger<ResourceService> logger,
+        IUserSettingsStorageManager userSettingsStorageManager,
+        IMessenger messenger)
     {
-        this._logger = _logger;
-        this._userSettingsStorageManager = _userSettingsStorageManager;
-        this._messenger = _messenger;
+        _logger = logger;
+        _userSettingsStorageManager = userSettingsStorageManager;
+        _messenger = messenger;
     }
 
     public async Task<Result> CheckVersionAsync(
@@ -124,7 +124,7 @@ internal sealed class ResourceService : IResourceService
     {
         // The progress message goes out before validation, so it appears even when an empty userId
         // is rejected.
-        _messenger.SendInformation($"[SignalServer] 正在建立連線 ...");
+        _messenger.SendInformation("[SignalServer] 正在建立連線 ...");
 
         if (string.IsNullOrWhiteSpace(userId))
             return Result.Failure(Error.Invalid("userId is required"));
@@ -142,7 +142,7 @@ internal sealed class ResourceService : IResourceService
         catch (Exception ex)
         {
             _logger.LogError(ex, "Failed to dispose existing connection");
-            _messenger.SendError($"[SignalServer] 連線建立失敗");
+            _messenger.SendError("[SignalServer] 連線建立失敗");
             return Result.Failure(Error.Unexpected(ex.Message));
         }
 
@@ -233,7 +233,7 @@ internal sealed class ResourceService : IResourceService
                 // is dropped, and among duplicates the first subscription wins. For example,
                 // strategies 1, 2 and 3 with subscriptions for 1 and 3 yield two Strategy objects,
                 // each expiring at its subscription's ExpiredAt in local time.
-                var domainEvents = new List<CopyTrader.Domain.Strategy>();
+                var subscribedStrategies = new List<CopyTrader.Domain.Strategy>();
 
                 foreach (var strategy in strategies)
                 {
@@ -241,17 +241,15 @@ internal sealed class ResourceService : IResourceService
                     if (subscription == null)
                         continue;
 
-                    var domainEvent = CopyTrader.Domain.Strategy.Create(
+                    subscribedStrategies.Add(CopyTrader.Domain.Strategy.Create(
                         strategy.Id,
                         strategy.SymbolRoot,
                         strategy.Name,
                         strategy.DisplayName,
-                        subscription.ExpiredAt.ToLocalTime());
-
-                    domainEvents.Add(domainEvent);
+                        subscription.ExpiredAt.ToLocalTime()));
                 }
 
-                _messenger.SendSubscriptions(domainEvents);
+                _messenger.SendSubscriptions(subscribedStrategies);
             });
 
         _connection.On<int, IEnumerable<PositionDetailMessage>>("PositionDetailsReceived", HandlePositionDetailsReceived);
@@ -270,7 +268,7 @@ internal sealed class ResourceService : IResourceService
 
         try
         {
-            _messenger.SendInformation($"[SignalServer] 正在關閉連線 ...");
+            _messenger.SendInformation("[SignalServer] 正在關閉連線 ...");
             // StopAsync gets no token, so cancellation cannot interrupt the stop; if it throws,
             // the field keeps the old connection.
             await _connection.StopAsync();

@@ -54,7 +54,7 @@ internal static class ResourceServiceMessagingExtensions
     internal static IMessenger SendConnected(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SignalServer] 已連線至伺服器")
+            .SendInformation($"{MessagePrefix} 已連線至伺服器")
             .Send(new SignalServerConnectedDomainEvent());
         return messenger;
     }
@@ -62,7 +62,7 @@ internal static class ResourceServiceMessagingExtensions
     internal static IMessenger SendDisconnected(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SignalServer] 已斷開伺服器連線")
+            .SendInformation($"{MessagePrefix} 已斷開伺服器連線")
             .Send(new SignalServerDisconnectedDomainEvent());
         return messenger;
     }
@@ -70,7 +70,7 @@ internal static class ResourceServiceMessagingExtensions
     internal static IMessenger SendReconnected(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SignalServer] 已重新連線至伺服器")
+            .SendInformation($"{MessagePrefix} 已重新連線至伺服器")
             .Send(new SignalServerReconnectedDomainEvent());
         return messenger;
     }
@@ -78,7 +78,7 @@ internal static class ResourceServiceMessagingExtensions
     internal static IMessenger SendReconnecting(this IMessenger messenger)
     {
         messenger
-            .SendInformation("[SignalServer] 正在重新連線至伺服器")
+            .SendInformation($"{MessagePrefix} 正在重新連線至伺服器")
             .Send(new SignalServerReconnectingDomainEvent());
         return messenger;
     }
@@ -90,7 +90,7 @@ internal static class ResourceServiceMessagingExtensions
     {
         // The sync message is logged whether or not the version is valid; only the invalid case
         // also sends InvalidVersionDomainEvent.
-        messenger.SendInformation($"[SignalServer] 版本同步完成. {message}");
+        messenger.SendInformation($"{MessagePrefix} 版本同步完成. {message}");
         if (!isValid)
         {
             messenger.SendInvalidVersion(message);

@@ -18,7 +18,7 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
 {
     internal string DistributionUrl { get; private init; } = distributionUrl;
 
-    public async Task<Result<ReleaseInfo>> CheckNewReleaseAsync(CancellationToken e = default)
+    public async Task<Result<ReleaseInfo>> CheckNewReleaseAsync(CancellationToken cancellationToken = default)
     {
         try
         {

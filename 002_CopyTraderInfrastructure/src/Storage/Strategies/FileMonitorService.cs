@@ -50,7 +50,7 @@ public sealed class FileMonitorService
         }
 
         _signalWatcher.Stop();
-        _signalWatcher?.Dispose();
+        _signalWatcher.Dispose();
         _signalWatcher = null;
     }
 }
