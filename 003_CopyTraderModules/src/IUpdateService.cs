@@ -15,5 +15,5 @@ public interface IUpdateService
     /// <summary>
     /// Takes the asset returned by DownloadReleaseAsync.
     /// </summary>
-    Result ApplyRelease(VelopackAsset updateInfo);
+    Result ApplyRelease(VelopackAsset asset);
 }
