@@ -195,7 +195,7 @@ public sealed partial class App : Application
         }
 
         if (
-            !_MessageBox(
+            !RequestConfirm(
                 "有新版本可用: "
                     + $"'{release.UpdateInfo.TargetFullRelease.Version}'\n"
                     + "點擊\"確定\"開始更新 或 \"取消\" 退出系統."
@@ -235,7 +235,7 @@ public sealed partial class App : Application
         }
     }
 
-    internal static bool _MessageBox(string message) =>
+    internal static bool RequestConfirm(string message) =>
         MessageBox.Show(message, "操作確認", MessageBoxButton.YesNo, MessageBoxImage.Question)
         == MessageBoxResult.Yes;
 }

@@ -15,11 +15,11 @@ namespace CopyTrader.Desktop.Services;
 
 internal sealed class DialogService : IDialogService
 {
-    private System.IServiceProvider serviceProvider;
+    private IServiceProvider _serviceProvider;
 
-    public DialogService(System.IServiceProvider _serviceProvider)
+    public DialogService(IServiceProvider serviceProvider)
     {
-        serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
     }
 
     public void ShowDialog<TDialog>()
@@ -45,7 +45,7 @@ internal sealed class DialogService : IDialogService
             .OfType<TDialog>()
             .FirstOrDefault();
 
-        return instance ?? serviceProvider.GetRequiredService<TDialog>();
+        return instance ?? _serviceProvider.GetRequiredService<TDialog>();
     }
 
     public string SelectDirectory(string initialPath)
@@ -74,7 +74,7 @@ internal sealed class DialogService : IDialogService
     /// On the UI thread the action runs inline. Elsewhere Dispatcher.Invoke blocks until the UI
     /// thread has run it. Application.Current must be set.
     /// </summary>
-    private void InvokeOnUIThread(System.Action action)
+    private void InvokeOnUIThread(Action action)
     {
         if (Application.Current.Dispatcher.CheckAccess())
         {

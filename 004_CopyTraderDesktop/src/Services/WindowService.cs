@@ -12,17 +12,17 @@ namespace CopyTrader.Desktop.Services;
 
 internal sealed class WindowService : IWindowService
 {
-    private IServiceProvider serviceProvider;
+    private IServiceProvider _serviceProvider;
 
-    public WindowService(IServiceProvider _serviceProvider)
+    public WindowService(IServiceProvider serviceProvider)
     {
-        serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
     }
 
     public void ShowWindow<TWindow>()
         where TWindow : Window
     {
-        var window = serviceProvider.GetRequiredService<TWindow>();
+        var window = _serviceProvider.GetRequiredService<TWindow>();
 
         InvokeOnUIThread(() => window.Show());
     }
@@ -30,7 +30,7 @@ internal sealed class WindowService : IWindowService
     public void HideWindow<TWindow>()
         where TWindow : Window
     {
-        var window = serviceProvider.GetRequiredService<TWindow>();
+        var window = _serviceProvider.GetRequiredService<TWindow>();
 
         InvokeOnUIThread(() => window.Hide());
     }
@@ -38,14 +38,14 @@ internal sealed class WindowService : IWindowService
     public void CloseWindow<TWindow>()
         where TWindow : Window
     {
-        var window = serviceProvider.GetRequiredService<TWindow>();
+        var window = _serviceProvider.GetRequiredService<TWindow>();
 
         InvokeOnUIThread(() => window.Close());
     }
 
     public void ActivateWindow<TWindow>() where TWindow : Window
     {
-        var window = serviceProvider.GetRequiredService<TWindow>();
+        var window = _serviceProvider.GetRequiredService<TWindow>();
 
         InvokeOnUIThread(() => window.Activate());
     }

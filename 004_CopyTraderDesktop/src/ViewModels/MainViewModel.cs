@@ -453,11 +453,11 @@ public sealed partial class MainViewModel : ViewModel
     {
         // Resolves a Logs folder beside the executing assembly. A missing location or directory
         // throws InvalidOperationException before Explorer starts.
-        var strategyLogDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location
+        var logDirectory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location
             ?? throw new InvalidOperationException("Installation location not found."))
             ?? throw new InvalidOperationException("無法取得安裝路徑"), "Logs");
 
-        System.Diagnostics.Process.Start("explorer.exe", strategyLogDirectory);
+        System.Diagnostics.Process.Start("explorer.exe", logDirectory);
     }
 
     [RelayCommand]
@@ -671,7 +671,7 @@ public sealed partial class MainViewModel : ViewModel
     private bool CheckStrategyRateLimit(Strategy strategy)
     {
         // Checked before submitting. Counters rise only after a successful order, in
-        // AfterPlaceOrderCommand.
+        // AfterPlaceOrder.
         if (strategy.RateLimit.IsExceeded())
         {
             LogWarning($"策略 {strategy.Name} 已達每日委託次數上限 {strategy.RateLimit}");
@@ -686,8 +686,7 @@ public sealed partial class MainViewModel : ViewModel
         // Same check against the station-wide RateLimit, which all strategies share.
         if (RateLimit.IsExceeded())
         {
-            var message = $"已達每日委託次數上限 {RateLimit}";
-            LogWarning(message);
+            LogWarning($"已達每日委託次數上限 {RateLimit}");
 
             return false;
         }
@@ -884,7 +883,7 @@ public sealed partial class MainViewModel : ViewModel
             return;
         }
 
-        AfterPlaceOrderCommand(strategy, CurrentAccount!.Id, tradeType, symbol, quantity);
+        AfterPlaceOrder(strategy, CurrentAccount!.Id, tradeType, symbol, quantity);
     }
 
     /// <summary>
@@ -959,7 +958,7 @@ public sealed partial class MainViewModel : ViewModel
 
         ServerStatusText = $"SignalServer 已連線 {now:T}";
 
-        _connectionStartedTime = DateTime.Now;
+        _connectionStartedTime = now;
 
         // CanConnect is false while connected or reconnecting, and true only after a disconnect.
         CanConnect = false;
@@ -967,7 +966,7 @@ public sealed partial class MainViewModel : ViewModel
 
     private void HandleSignalServerReconnectingDomainEvent(object recipient, SignalServerReconnectingDomainEvent domainEvent)
     {
-        ServerStatusText = $"SignalServer 重新連線中";
+        ServerStatusText = "SignalServer 重新連線中";
 
         CanConnect = false;
     }
@@ -1018,7 +1017,7 @@ public sealed partial class MainViewModel : ViewModel
 
         if (_apiConnectionStartedTime.HasValue)
         {
-            ApiConnectionElapsedTime = DateTime.Now - _apiConnectionStartedTime.Value;
+            ApiConnectionElapsedTime = now - _apiConnectionStartedTime.Value;
         }
     }
 
@@ -1105,21 +1104,21 @@ public sealed partial class MainViewModel : ViewModel
         }
 
         // Counters are updated only after a successful submit, with the lots that were sent.
-        AfterPlaceOrderCommand(message.StrategyId, CurrentAccount!.Id, message.TradeType, message.Symbol, quantity);
+        AfterPlaceOrder(message.StrategyId, CurrentAccount!.Id, message.TradeType, message.Symbol, quantity);
     }
 
-    private void AfterPlaceOrderCommand(int strategyId, string accountId, TradeType tradeType, string symbol, int quantity)
+    private void AfterPlaceOrder(int strategyId, string accountId, TradeType tradeType, string symbol, int quantity)
     {
         // A strategy no longer in the list is skipped without a log.
         var strategy = Strategies.FirstOrDefault(strategy => strategy.Id == strategyId);
 
         if (strategy is not null)
         {
-            AfterPlaceOrderCommand(strategy, accountId, tradeType, symbol, quantity);
+            AfterPlaceOrder(strategy, accountId, tradeType, symbol, quantity);
         }
     }
 
-    private async void AfterPlaceOrderCommand(Strategy strategy, string accountId, TradeType tradeType, string symbol, int quantity)
+    private async void AfterPlaceOrder(Strategy strategy, string accountId, TradeType tradeType, string symbol, int quantity)
     {
         var title = $"策略 {strategy.Name} (Id={strategy.Id})\n";
         var body = $"委託送出成功. 帳號={accountId}, 買賣別={tradeType}, 商品: {symbol}, 口數: {quantity} | 範圍市價";
@@ -1138,7 +1137,7 @@ public sealed partial class MainViewModel : ViewModel
     private void HandleStrategyIsActiveChanged(Strategy strategy, PropertyChangedEventArgs e)
     {
         // Only IsActive changes matter here; other Config properties are ignored.
-        if (!e.PropertyName.Equals("IsActive"))
+        if (!e.PropertyName.Equals(nameof(StrategyConfig.IsActive)))
         {
             return;
         }

@@ -34,7 +34,7 @@ public sealed partial class SignInViewModel : ViewModel
     private readonly IMessenger _messenger;
     private readonly IBrokerageService _brokerageService;
     private readonly IResourceService _resourceService;
-    private readonly IUserSettingsStorageManager _userSettings;
+    private readonly IUserSettingsStorageManager _userSettingsStorage;
     /// <summary>
     /// SignInAsync sets this view model's SignalOrigin before it signs in to the brokerage.
     /// </summary>
@@ -45,7 +45,7 @@ public sealed partial class SignInViewModel : ViewModel
         IMessenger messenger,
         IBrokerageService brokerageService,
         IResourceService resourceService,
-        IUserSettingsStorageManager userSettings,
+        IUserSettingsStorageManager userSettingsStorage,
         IWindowService windowService,
         IDialogService dialogService,
         IMessageBoxService messageBoxService,
@@ -58,7 +58,7 @@ public sealed partial class SignInViewModel : ViewModel
         _messenger = messenger;
         _brokerageService = brokerageService;
         _resourceService = resourceService;
-        _userSettings = userSettings;
+        _userSettingsStorage = userSettingsStorage;
         _mainViewModel = mainViewModel;
     }
 
@@ -110,7 +110,7 @@ public sealed partial class SignInViewModel : ViewModel
         // connected event has the main view model sign in to the signal server, which reads both.
         _mainViewModel.SignalOrigin = SignalOriginType;
 
-        var storedSettings = _userSettings.Read();
+        var storedSettings = _userSettingsStorage.Read();
 
         // With stored settings, the with expression copies the stored record and overwrites these
         // three fields, so its other fields survive. The password is not among the saved fields.
@@ -128,7 +128,7 @@ public sealed partial class SignInViewModel : ViewModel
                 SignalServerBaseAddress = SignalServerBaseAddress
             };
 
-        _userSettings.Write(currentSettings);
+        _userSettingsStorage.Write(currentSettings);
 
         // SignalServerBaseAddress is not sent here; the signal server sign-in reads it from the
         // saved settings.
@@ -185,7 +185,7 @@ public sealed partial class SignInViewModel : ViewModel
 
         SignalOriginType = SignalOriginTypes.Server;
 
-        var userSettings = _userSettings.Read();
+        var userSettings = _userSettingsStorage.Read();
 
         // With no saved settings, ApiHost keeps its field default and the signal address gets a
         // fallback. Otherwise all three saved values replace the defaults.

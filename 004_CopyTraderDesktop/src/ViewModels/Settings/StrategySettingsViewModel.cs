@@ -117,7 +117,7 @@ public sealed partial class StrategySettingsViewModel(
         _dialogService.CloseDialog<StrategySettingsDialog>();
     }
 
-    private Strategy? _strategy { get; set; }
+    private Strategy? _strategy;
 
     private void HandleInvalidLeverage(string message)
     {
